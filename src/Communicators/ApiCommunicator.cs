@@ -23,8 +23,8 @@ namespace CC4000Loader.Communicators
 
         public const string IdentityUser = "YOUR_IDENTITY_USER";
         public const string IdentityPassword = "YOUR_IDENTITY_PASSWORD";
-        public const string IdentityUrl = "https://api.example/IdentityServer/";
-        public const string CcApiUrl = "https://api.example/ccApi/";
+        public static string IdentityUrl => Properties.Settings.Default.IdentityUrl;
+        public static string CcApiUrl => Properties.Settings.Default.CcApiUrl;
 
         #endregion
         #region Fields

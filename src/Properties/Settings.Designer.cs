@@ -17,5 +17,25 @@ namespace CC4000Loader.Properties
                 return defaultInstance;
             }
         }
+
+        [System.Configuration.ApplicationScopedSetting]
+        [System.Configuration.DefaultSettingValue("https://api.example/IdentityServer/")]
+        public string IdentityUrl
+        {
+            get
+            {
+                return ((string)(this["IdentityUrl"]));
+            }
+        }
+
+        [System.Configuration.ApplicationScopedSetting]
+        [System.Configuration.DefaultSettingValue("https://api.example/ccApi/")]
+        public string CcApiUrl
+        {
+            get
+            {
+                return ((string)(this["CcApiUrl"]));
+            }
+        }
     }
 }
