@@ -110,7 +110,8 @@ namespace CC4000Loader
                 CurrentStep = "Validating database password";
                 progress?.Report(steps++);
                 var outputString = new string('\0', 1024);
-                GetCryptedPassword(DatabaseConnectionHelper.Decrypt(dbInfo.DatabasePassword), 1024, ref outputString);
+                if (!GetCryptedPassword(DatabaseConnectionHelper.Decrypt(dbInfo.DatabasePassword), 1024, ref outputString))
+                    throw new Exception("Database password could not be crypted");
 
                 CurrentStep = $"Downloading to {directoryName}. This can take a bit.";
                 progress?.Report(steps++);
