@@ -45,6 +45,7 @@ namespace CC4000Loader.Helpers
                     break;
                 }
 
+                response.Dispose();
                 await Task.Delay(_retryTimeMs, cancellationToken);
                 await _tokenService.RefreshTokenAsync(cancellationToken);
                 retryCount++;
