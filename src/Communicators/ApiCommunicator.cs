@@ -138,16 +138,14 @@ namespace CC4000Loader.Communicators
 
                 using (var request = new HttpRequestMessage(HttpMethod.Get, "Builds?programId=1"))
                 {
+                    var response = await client.SendAsync(request);
+
+                    if (!response.IsSuccessStatusCode)
                     {
-                        var response = await client.SendAsync(request);
-
-                        if (!response.IsSuccessStatusCode)
-                        {
-                            throw new InvalidOperationException("GetBuilds: Connection to CysaVo server failed.");
-                        }
-
-                        return await response.Content.ReadAsJsonAsync<List<Build>>();
+                        throw new InvalidOperationException("GetBuilds: Connection to CysaVo server failed.");
                     }
+
+                    return await response.Content.ReadAsJsonAsync<List<Build>>();
                 }
             }
         }
