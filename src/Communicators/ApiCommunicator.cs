@@ -106,7 +106,7 @@ namespace CC4000Loader.Communicators
                     string fileToWriteTo;
                     if (response.IsSuccessStatusCode)
                     {
-                        fileToWriteTo = Path.Combine(new[] { $"{folderLocation}{Path.DirectorySeparatorChar}Kontor.zip" });
+                        fileToWriteTo = $"{folderLocation}{Path.DirectorySeparatorChar}Kontor.zip";
                         using (var streamToWriteTo = File.Open(fileToWriteTo, FileMode.Create))
                         {
                             await resposeStream.CopyToAsync(streamToWriteTo);
