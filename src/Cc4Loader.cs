@@ -174,7 +174,7 @@ namespace CC4000Loader
         
         private void MakeShortcutsToDesktop(string pathToExe)
         {
-            var target = $"{Environment.GetFolderPath(Environment.SpecialFolder.Desktop)}";
+            var target = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
             var parentFolder = Path.GetDirectoryName(pathToExe);
             if (string.IsNullOrWhiteSpace(parentFolder))
                 return;
