@@ -101,7 +101,7 @@ namespace CC4000Loader
 
                 CurrentStep = "Finding out a closest possible version";
                 progress?.Report(steps++);
-                var build = GettingClosestPossibleBuildId(builds, dbInfo.ExpectedBuildId);
+                var build = GetClosestPossibleBuild(builds, dbInfo.ExpectedBuildId);
 
                 CurrentStep = "Creating folder where to install";
                 progress?.Report(steps++);
@@ -339,7 +339,7 @@ namespace CC4000Loader
             BtnInstall.Enabled = !string.IsNullOrWhiteSpace(TbLicense.Text);
         }
 
-        private Build GettingClosestPossibleBuildId(ICollection<Build> builds, int expectedVersion)
+        private Build GetClosestPossibleBuild(ICollection<Build> builds, int expectedVersion)
         {
             if(builds == null || builds.Count == 0)
                 throw new Exception("API Did not return any data");

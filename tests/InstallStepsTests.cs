@@ -43,9 +43,9 @@ namespace CC4000Loader.Tests
                 new Build { BuildId = 2, ProgramVersion = 4200 },
                 new Build { BuildId = 3, ProgramVersion = 4100 }
             };
-            Assert.Equal(3, ((Build)Step("GettingClosestPossibleBuildId", builds, 4150)).BuildId);
+            Assert.Equal(3, ((Build)Step("GetClosestPossibleBuild", builds, 4150)).BuildId);
 
-            var error = Assert.Throws<Exception>(() => Step("GettingClosestPossibleBuildId", new List<Build>(), 4150));
+            var error = Assert.Throws<Exception>(() => Step("GetClosestPossibleBuild", new List<Build>(), 4150));
             Assert.Equal("API Did not return any data", error.Message);
         }
 
